@@ -214,12 +214,13 @@ namespace Welririx.Billing
                                 {
                                     l_eResult += DisplayMessage("NotEligibleForTransfer", NullDefault.StringDefault, null, objTargetAccount.Number);
                                 }
+                                l_eResult = Result.Success;
                             }
                             else if (l_eResult.Code == 2432974L)
                             {
                                 l_eResult += DisplayMessage("UnmatchedTransferredAccount", NullDefault.StringDefault, null, objTargetAccount.Number);
+                                l_eResult = Result.Success;
                             }
-                            l_eResult = Result.Success;
                         }
                     }
                     else

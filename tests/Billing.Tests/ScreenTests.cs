@@ -11,7 +11,7 @@ namespace Welririx.Billing.Tests
     /// </summary>
     public class ScreenTests
     {
-        public static readonly string Site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src/zaldaTia_Work"));
+        public static readonly string Site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src/Web"));
         private readonly string m_sCopy = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         private readonly Host m_objHost;
 

@@ -124,13 +124,13 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        l_eResult += new Result(this, (long)AppletResultCodes.FAILEDOperation,
+                        l_eResult += new Result(this, AppletResultCodes.FAILEDOperation,
                             ResultSeverity.Error, "Wrong value for LinkTypeValue in the InitView().");
                     }
                 }
                 else
                 {
-                    l_eResult += new Result(this, (long)AppletResultCodes.NULLComponent,
+                    l_eResult += new Result(this, AppletResultCodes.NULLComponent,
                         ResultSeverity.Error, "NULL Account object in the InitView().");
                 }
             }
@@ -160,7 +160,7 @@ namespace Welririx.Billing
             }
             else
             {
-                l_eResult += new Result(this, (long)AppletResultCodes.NULLComponent,
+                l_eResult += new Result(this, AppletResultCodes.NULLComponent,
                     ResultSeverity.Error, "NULL Account object in the InitialLoad().");
             }
 
@@ -231,7 +231,7 @@ namespace Welririx.Billing
             }
             else
             {
-                l_eResult += new Result(this, (long)AppletResultCodes.NULLComponent,
+                l_eResult += new Result(this, AppletResultCodes.NULLComponent,
                     ResultSeverity.Error, "Source Account or Target Account object is NULL in the OnSaveClick().");
             }
 
@@ -276,7 +276,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        l_eResult += new Result(this, (long)AppletResultCodes.NULLComponent,
+                        l_eResult += new Result(this, AppletResultCodes.NULLComponent,
                             ResultSeverity.Error, "NULL Account object in the OnAccountNumberPopupClosed().");
                     }
 
@@ -369,13 +369,13 @@ namespace Welririx.Billing
 
                 if (!l_eResult.IsSuccess)
                 {
-                    l_eResult += new Result(this, (long)AppletResultCodes.FAILEDOperation, ResultSeverity.Error,
+                    l_eResult += new Result(this, AppletResultCodes.FAILEDOperation, ResultSeverity.Error,
                         "Display Message failed in DisplayMessage().");
                 }
             }
             else
             {
-                l_eResult += new Result(this, (long)AppletResultCodes.FAILEDOperation, ResultSeverity.Error,
+                l_eResult += new Result(this, AppletResultCodes.FAILEDOperation, ResultSeverity.Error,
                     "Unable to read resource file in DisplayMessage().");
             }
 
@@ -416,13 +416,13 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    l_eResult += new Result(this, (long)AppletResultCodes.NULLComponent,
+                    l_eResult += new Result(this, AppletResultCodes.NULLComponent,
                         ResultSeverity.Error, "NULL Account object in the RenderTransferBalancePage().");
                 }
             }
             catch (Exception ex)
             {
-                l_eResult += new Result(this, (long)AppletResultCodes.FAILEDOperation,
+                l_eResult += new Result(this, AppletResultCodes.FAILEDOperation,
                     ResultSeverity.Error, "Error in the RenderTransferBalancePage(): " + ex.Message, ex);
             }
 
